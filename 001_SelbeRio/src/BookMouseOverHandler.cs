@@ -1,0 +1,8 @@
+using SelbeRio.Data.Common;
+using SelbeRio.Events;
+using UnityEngine;
+
+/// <summary>
+/// Has no members; attaching it adds no behaviour.
+/// </summary>
+public class BookMouseOverHandler : MonoBehaviour {}

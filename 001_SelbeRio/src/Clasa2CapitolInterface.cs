@@ -1,0 +1,8 @@
+using SelbeRio.Interface.CapitolInterface;
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to CapitolInterface.
+/// </summary>
+public class Clasa2CapitolInterface : CapitolInterface {
+}

@@ -1,0 +1,40 @@
+using SelbeRio.Events;
+using SelbeRio.Interface.InterfacePlayList;
+using SelbeRio.Interface.Navigation;
+using SelbeRio.Sound;
+using UnityEngine;
+
+/// <summary>
+/// Turns on the chapter object for the current chapter and loads its voice clips.
+/// </summary>
+public class MapaCapitolInterface : MonoBehaviour {
+
+    public GameObject backButton;
+    public GameObject[] capitols;
+
+    public AudioClip[] capitolInterfaceSounds;
+
+    void Start() {
+
+
+        GameObject target;
+        // Both branches index the same way; a chapter index of -1 would throw.
+        if (ActionList.currentChapterIndex == -1 && Application.isEditor) {
+            target = capitols[ActionList.currentChapterIndex];
+        } else {
+            target = capitols[ActionList.currentChapterIndex];
+        }
+        target.SetActive(true);
+
+        SoundManager.getInstance().addSounds(capitolInterfaceSounds, SoundManager.getInstance().getLayerByName("VOICE"));
+
+        backButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += handleGoBack;
+    }
+
+    private void handleGoBack(GameObject target, MouseEventType type) {
+        if (type == MouseEventType.CLICK) {
+            // Back always goes to the Interface scene.
+            Navigator.getInstance().LoadLevel("Interface");
+        }
+    }
+}
