@@ -1,5 +1,6 @@
 using SelbeRio.Interface.CapitolInterface;
 using UnityEngine;
+using CapitolInterface = Interface.CapitolInterface_Clasa2;
 
 /// <summary>
 /// Adds nothing to CapitolInterface.

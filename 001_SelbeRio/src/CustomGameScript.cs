@@ -1,4 +1,3 @@
-using SelbeRio.Data.Common;
 using SelbeRio.Sound;
 using UnityEngine;
 

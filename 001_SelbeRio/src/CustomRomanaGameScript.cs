@@ -1,4 +1,3 @@
-using SelbeRio.Data.Common;
 using SelbeRio.Sound;
 using UnityEngine;
 
@@ -17,7 +16,7 @@ public class CustomRomanaGameScript :  MonoBehaviour  {
         }
         gameIsDead = true;
         SelbeRio.Sound.SoundManager.getInstance().StopAll();
-        Outro.GameResult = state;
+        OutroRomana.GameResult = state;
         SelbeRio.Interface.Navigation.Navigator.getInstance().LoadLevel("Outro");
     }
 }

@@ -1,10 +1,6 @@
-using SelbeRio.Interface.DRM;
-using SelbeRio.Interface.DRM.Code.V4.URegistration;
 using SelbeRio.Interface.UI;
-using SelbeRio.Interface.UI.Registration;
 using UnityEngine;
 using UnityEngine.UI;
-using SelbeRio.Experimental.UI;
 using SelbeRio.Interface.DRM.Code.V4.Fingerprint.Storage;
 /// <summary>
 /// Buy box that lets the user choose, before activation, between the personal and the

@@ -18,9 +18,9 @@ public class MapaCapitolInterface : MonoBehaviour {
 
 
         GameObject target;
-        // Both branches index the same way; a chapter index of -1 would throw.
+        // Only the editor falls back to the first chapter when none was chosen.
         if (ActionList.currentChapterIndex == -1 && Application.isEditor) {
-            target = capitols[ActionList.currentChapterIndex];
+            target = capitols[0];
         } else {
             target = capitols[ActionList.currentChapterIndex];
         }

@@ -1,8 +1,6 @@
-using SelbeRio.Data.Common;
 using SelbeRio.Events;
 using SelbeRio.Interface.Data;
 using SelbeRio.Interface.Navigation;
-using SelbeRio.Managers;
 using UnityEngine;
 
 /// <summary>

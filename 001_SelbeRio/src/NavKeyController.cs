@@ -1,5 +1,4 @@
 using DG.Tweening;
-using SelbeRio.Common.ThreadTracker;
 using SelbeRio.Interface;
 using SelbeRio.Interface.Navigation;
 using SelbeRio.Interface.UI;

@@ -53,7 +53,13 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
-        public static void RegisterPrefab(string resourcesPath, GameObject prefab) => prefabs[resourcesPath] = prefab;
+        /// <summary>Makes prefab an asset: out of the scene, never awake; build it inside Host.Build so it never wakes.</summary>
+        public static void RegisterPrefab(string resourcesPath, GameObject prefab)
+        {
+            prefab.asset = true;
+            foreach (var t in prefab.GetComponentsInChildren<Transform>(true)) objects.Remove(t.gameObject);
+            prefabs[resourcesPath] = prefab;
+        }
         public static void SetMouseButton(int button, bool down) => mouseWanted[button] = down;
 
         /// <summary>Runs build as a scene load does: Awake and OnEnable come after every object and field is set.</summary>
@@ -85,6 +91,15 @@ namespace UnityEngine
             if (!control.isActiveAndEnabled || !control.IsInteractable()) return false;
             if (EventSystems.EventSystem.current) EventSystems.EventSystem.current.SetSelectedGameObject(control.gameObject);
             control.Press();
+            return true;
+        }
+
+        /// <summary>Types text into a field and ends the edit, as a user typing and pressing Enter.</summary>
+        public static bool Type(UI.InputField field, string text)
+        {
+            if (!field.isActiveAndEnabled || !field.IsInteractable()) return false;
+            field.text = text;
+            field.onEndEdit.Invoke(text);
             return true;
         }
 
@@ -139,7 +154,7 @@ namespace UnityEngine
         {
             if (methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
-                m = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                m = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             return methods[(type, name)] = m;
         }
 

@@ -12,6 +12,7 @@ namespace UnityEngine
         readonly int id = ++nextId;
         internal bool destroyed;
         string _name;
+        public HideFlags hideFlags;
 
         public string name
         {
@@ -52,10 +53,13 @@ namespace UnityEngine
         }
     }
 
+    [Flags]
+    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool keep;
+        internal bool keep, asset;
         internal bool active = true;
         public string tag = "Untagged";
         public int layer;
@@ -73,7 +77,7 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !destroyed && !asset && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         internal void Attach(Component c)

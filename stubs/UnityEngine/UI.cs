@@ -63,6 +63,7 @@ namespace UnityEngine.UI
             new TextGenerationSettings { generationExtents = extents, fontSize = fontSize };
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;

@@ -168,6 +168,8 @@ namespace Interface
 
                     CapitolInterface_Data.imageName = ActiveELement.name.Replace("cap", "c").Replace("game", "i");
                     CapitolInterface_Data.fullName = ActiveELement.name;
+                    PlayerPrefs.SetString("Intro", CapitolInterface_Data.imageName);
+                    PlayerPrefs.SetString("Game", CapitolInterface_Data.fullName);
                     Navigator.getInstance().LoadLevel("Intro");
                 }
             }

@@ -8,7 +8,6 @@ using SelbeRio.Events;
 using SelbeRio.Interface.Standalone;
 using SelbeRio.Visual.Native;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 

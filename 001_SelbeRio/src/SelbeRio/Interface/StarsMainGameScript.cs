@@ -6,7 +6,7 @@ namespace SelbeRio.Interface
 {
 
 
-    public class StarsMainGameScript<AnswerType> : MainGameScript
+    public class StarsMainGameScript<AnswerType> : CustomGameScript
     {
         public bool keepBadAnswers = false;
 

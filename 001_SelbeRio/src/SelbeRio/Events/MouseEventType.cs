@@ -1,0 +1,10 @@
+namespace SelbeRio.Events
+{
+    public enum MouseEventType
+    {
+        CLICK,
+        DOUBLE_CLICK,
+        ENTER,
+        EXIT,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelbeRio.Interface.CapitolInterface
+{
+    public enum CapElementType
+    {
+        LESSON,
+        GAME,
+    }
+}

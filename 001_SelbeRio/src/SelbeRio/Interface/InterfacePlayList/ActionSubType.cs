@@ -1,0 +1,8 @@
+namespace SelbeRio.Interface.InterfacePlayList
+{
+    public enum ActionSubType
+    {
+        VISUAL,
+        NON_VISUAL,
+    }
+}
