@@ -159,7 +159,8 @@ public class Issue6Tests
         Assert.Equal((true, "a2"), (rv.previewFrame.activeSelf, rv.previewImage.sprite.name));
         Host.Click(Find("a1"));
         Assert.Equal((false, true, "a1"), (rv.previewFrame.activeSelf, rv.detailViewHolder.activeSelf, rv.detailView.sprite.name));
-        Assert.True(Locked()); // for this frame only: the DetailedViewEnabled handlers unlock on opening too
+        Host.Step(3);
+        Assert.True(Locked());
         Host.Click(rv.detailViewHolder);
         Host.Step();
         Assert.False(rv.detailViewHolder.activeSelf || Locked());

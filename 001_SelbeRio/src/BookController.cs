@@ -49,6 +49,7 @@ public class BookController : MonoBehaviour
 
     void DetailedViewClosed(bool isShown)
     {
+        if (isShown) return;
         _pageNumberField.SetActive(true);
         SetEventsUnlocked(true);
     }

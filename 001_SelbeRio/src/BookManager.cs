@@ -137,6 +137,7 @@ public class BookManager : MonoBehaviour
 
     void DetailedViewClosed(bool status)
     {
+        if (status) return;
         _pageNumberField.SetActive(true);
         SetEventsUnlocked(true);
     }

@@ -49,7 +49,10 @@ namespace SelbeRio.Interface.VirtualRevista
             // A click on the detail view closes it.
             detailViewHolder.GetOrAddComponent<MouseEventSystem>().MouseEvent += (target, type) =>
             {
-                if (type == MouseEventType.CLICK) detailViewHolder.SetActive(false);
+                if (type == MouseEventType.CLICK)
+                {
+                    detailViewHolder.SetActive(false);
+                }
             };
         }
 
