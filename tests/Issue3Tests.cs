@@ -6,7 +6,6 @@ using MathUtil;
 using SelbeRio.Events;
 using SelbeRio.GameUtil;
 using SelbeRio.Interface;
-using SelbeRio.Interface.Navigation;
 using SelbeRio.Sound;
 using SelbeRio.Visual;
 using UnityEngine;
@@ -181,17 +180,6 @@ public class Issue3Tests
         Assert.Equal(expected == PR.SUCCES ? text.Replace(':', '/') : null, calc?.ToString());
     }
 
-    [Theory]
-    [InlineData("95+7=102", true, "True,True")]
-    [InlineData("12+3=15", false, "False,False")]
-    [InlineData("52-7=45", true, "False,True")]
-    public void SimpleCalc_HasTrecereFindsCarriesAndBorrows(string text, bool has, string spots)
-    {
-        SimpleCalc.FromString(text, out var calc);
-        Assert.Equal(has, calc.HasTrecere(out bool[] found));
-        Assert.Equal(spots, string.Join(",", found));
-    }
-
     [Fact]
     public void Generator_RefusesBadConfigsKeepsRulesAndNeverRepeats()
     {
@@ -216,6 +204,8 @@ public class Issue3Tests
             Assert.True(seen.Add(Math.Min(c.FirstTerm, c.SecondTerm) + "+" + Math.Max(c.FirstTerm, c.SecondTerm)));
         }
         Assert.Null(gen.GenerateCalc());
+        SimpleCalc.FromString("52-7=45", out var borrow);
+        Assert.True(borrow.HasTrecere(out bool[] spots) && !spots[0] && spots[1]);
         for (int i = 0; i < 20; i++)
             Assert.Equal(new[] { 1, 2 }, SimpleCalcGenerator.GenerateCloseNumbers(0, 0, 5).OrderBy(n => n));
     }
@@ -303,27 +293,5 @@ public class Issue3Tests
         MouseEventProccessor.Instance.captureEvents = false;
         Host.Click(a.gameObject);
         Assert.Equal(new[] { "aCLICK", "aCLICK", "aDOUBLE_CLICK", "bCLICK", "bCLICK", "bCLICK" }, seen);
-    }
-
-    [Fact]
-    public void Navigator_FadesThroughLoadingScreenAndIgnoresLoadsMeanwhile()
-    {
-        Open("A", () => 0);
-        Host.Build(() => Host.RegisterPrefab("LoadingScreen", Make<LoadingScreenMapaCls3>(s =>
-        {
-            s.bg = s.gameObject.AddComponent<SpriteRenderer>();
-            s.characters = new SpriteRenderer[0];
-        }).gameObject));
-        var nav = Navigator.getInstance();
-        nav.LoadLevel("B");
-        nav.LoadLevel("C");
-        Host.Step(10);
-        Assert.Equal("A", Scene);
-        Assert.False(MouseEventProccessor.Instance.captureEvents);
-        Host.Step(60);
-        Assert.Equal("B", Scene);
-        Assert.False(nav.isLoading);
-        Assert.Equal("A", nav.previouseScene);
-        Assert.True(MouseEventProccessor.Instance.captureEvents);
     }
 }

@@ -22,7 +22,7 @@ public class Issue8Tests : IDisposable
     public Issue8Tests()
     {
         Host.Reset();
-        typeof(VersionCheck).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ForgetVersionCheck();
         server = new LocalServer("-m http.server --bind 127.0.0.1 {0}", www);
         ProductConfig.getInstance().UPDATE_SERVER = Url("version.txt");
         Environment.SetEnvironmentVariable("HOME", home);
@@ -36,7 +36,11 @@ public class Issue8Tests : IDisposable
         Environment.CurrentDirectory = oldCwd;
         Directory.Delete(www, true);
         Directory.Delete(home, true);
+        ForgetVersionCheck();
     }
+
+    // VersionCheck asks the server once a run; each test is a new run.
+    static void ForgetVersionCheck() => typeof(VersionCheck).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     string Url(string file) => $"http://127.0.0.1:{server.Port}/{file}";
     string Downloads => Path.Combine(home, "Downloads");
@@ -155,6 +159,7 @@ public class Issue8Tests : IDisposable
 
         string shown = console.Output;
         Assert.Contains(error, shown);
+        Assert.Single(shown.Split("[MessageBox] Actualizare nereușită").Skip(1));
         Assert.EndsWith("Actualizarea automată nu a reușit. Doriți să deschideți pagina produsului pentru a descărca versiunea nouă?\nYes/No? ", shown);
         Assert.Equal(shown.Contains("[Progress] Actualizare"), shown.Contains("[Progress] closed"));
         Assert.False(NativeProgressBar.Instance.IsShowing);

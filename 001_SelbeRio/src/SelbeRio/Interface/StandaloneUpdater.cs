@@ -127,7 +127,6 @@ namespace SelbeRio.Interface
                     this.ErrorMessage =
                         LanguageProvider.currentLanguage.getText("UPDATE_ERROR_SERVERS_VERSION") 
                         + LanguageProvider.currentLanguage.getText("UPDATE_ERROR_TITLE");
-                    ShowFallback();
                     return;
                 }
             }
