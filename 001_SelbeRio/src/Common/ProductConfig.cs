@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SelbeRio.Common;
 using UnityEngine;
 
 namespace Common
@@ -19,15 +20,7 @@ namespace Common
         {
             if (instance == null)
             {
-                var values = new Dictionary<string, string>();
-                foreach (string line in Resources.Load<TextAsset>("ProductConfig").text.Split('\n'))
-                {
-                    int split = line.IndexOf('=');
-                    if (split > 0)
-                    {
-                        values[line.Substring(0, split).Trim()] = line.Substring(split + 1).Trim();
-                    }
-                }
+                Dictionary<string, string> values = StringUtils.ReadKeyValues(Resources.Load<TextAsset>("ProductConfig").text);
                 instance = new ProductConfig
                 {
                     PRODUCT_ID = values["PRODUCT_ID"],

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SelbeRio.Common;
 using UnityEngine;
 
 namespace SelbeRio.Data
@@ -9,7 +10,7 @@ namespace SelbeRio.Data
     public class LanguageProvider
     {
         private static LanguageProvider current;
-        private readonly Dictionary<string, string> texts = new Dictionary<string, string>();
+        private Dictionary<string, string> texts;
 
         public static LanguageProvider currentLanguage
         {
@@ -17,15 +18,7 @@ namespace SelbeRio.Data
             {
                 if (current == null)
                 {
-                    current = new LanguageProvider();
-                    foreach (string line in Resources.Load<TextAsset>("Language").text.Split('\n'))
-                    {
-                        int split = line.IndexOf('=');
-                        if (split > 0)
-                        {
-                            current.texts[line.Substring(0, split).Trim()] = line.Substring(split + 1).TrimEnd('\r');
-                        }
-                    }
+                    current = new LanguageProvider { texts = StringUtils.ReadKeyValues(Resources.Load<TextAsset>("Language").text) };
                 }
                 return current;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using Common;
+using SelbeRio.Common;
 using UnityEngine;
 
 namespace SelbeRio.Interface.Standalone
@@ -55,15 +56,7 @@ namespace SelbeRio.Interface.Standalone
                 {
                     document = client.GetStringAsync(ProductConfig.getInstance().UPDATE_SERVER).Result;
                 }
-                var values = new Dictionary<string, string>();
-                foreach (string line in document.Split('\n'))
-                {
-                    int split = line.IndexOf('=');
-                    if (split > 0)
-                    {
-                        values[line.Substring(0, split).Trim()] = line.Substring(split + 1).Trim();
-                    }
-                }
+                Dictionary<string, string> values = StringUtils.ReadKeyValues(document);
                 var data = new VersionData { Version = values["VERSION"] };
                 values.TryGetValue("URL", out data.URL);
                 string size;
