@@ -1,3 +1,4 @@
+#!/usr/bin/env python3
 # Stand-in for the licence activation server: refuses every activation request and prints the form it got. Usage: activation_server.py [port]
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
