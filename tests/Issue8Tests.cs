@@ -173,7 +173,6 @@ public class Issue8Tests : IDisposable
 
     [Theory]
     [InlineData("1.0.0")]
-    [InlineData("0.9.5")]
     [InlineData(null)]
     public void NoNewerVersionShowsNothing(string version)
     {

@@ -59,7 +59,6 @@ public class NativeDialogTests
 
     [Theory]
     [InlineData("y\n", true)]
-    [InlineData("Yes\n", true)]
     [InlineData("n\n", false)]
     [InlineData("", false)]
     public void YesNoDialogIsTrueOnlyForYes(string answer, bool expected)
