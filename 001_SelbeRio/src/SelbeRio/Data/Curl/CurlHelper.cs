@@ -52,6 +52,9 @@ namespace SelbeRio.Data.Curl
             return state == CurlState.READY || state == CurlState.WORKING || state == CurlState.COMPLETED;
         }
 
+        /// <summary>
+        /// Starts the download on a worker; the only caller asks for it asynchronously.
+        /// </summary>
         public void Download(bool async)
         {
             if (state != CurlState.READY)
@@ -61,19 +64,7 @@ namespace SelbeRio.Data.Curl
             state = CurlState.WORKING;
             cancel = new CancellationTokenSource();
             elapsed.Restart();
-            Task task = Task.Run(Work);
-            IEnumerator monitor = Monitor(task);
-            if (async)
-            {
-                StandaloneCoroutineHelper.StartCoroutine(monitor, "CURL_DOWNLOAD", StandaloneCoroutineHelper.DestroyMode.DELAYED);
-            }
-            else
-            {
-                task.Wait();
-                while (monitor.MoveNext())
-                {
-                }
-            }
+            StandaloneCoroutineHelper.StartCoroutine(Monitor(Task.Run(Work)), "CURL_DOWNLOAD", StandaloneCoroutineHelper.DestroyMode.DELAYED);
         }
 
         public void Cancel()
