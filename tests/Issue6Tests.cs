@@ -20,7 +20,8 @@ public class Issue6Tests
     NavKeyController nav;
     MapaBuyBox buy;
     Button[] toc;
-    int demoLimit = 40;
+    int demoLimit = 40, bookIndex = 1;
+    int[] pageStarts = { 10, 12, 18, 20, 30 };
     bool controllerOnly;
 
     public Issue6Tests()
@@ -28,6 +29,7 @@ public class Issue6Tests
         Host.Reset();
         Host.ResourceFolders.Add(res);
         Write("Areas1/10.txt", "-4 -2 2 2 a1\n1 -2 2 2 a2\n");
+        Write("Areas1/18.txt", "-4 -2 2 2 b1\n");
         Write("caiet1pag18.txt", "");
         Write("caiet1/a1.png", "");
         Write("caiet1/a2.png", "");
@@ -69,7 +71,7 @@ public class Issue6Tests
     {
         Add<Camera>("Main Camera").tag = "MainCamera";
         rv = Add<VirtualRevista>("Revista");
-        rv.pages = new[] { 10, 12, 18, 20, 30 }.Select(p => new PageDefinition { pageNumbers = new[] { p, p + 1 }, page = Sprite.Create(new Rect(0, 0, p, p)) }).ToArray();
+        rv.pages = pageStarts.Select(p => new PageDefinition { pageNumbers = new[] { p, p + 1 }, page = Sprite.Create(new Rect(0, 0, p, p)) }).ToArray();
         rv.pageRenderer = Add<SpriteRenderer>("Page");
         rv.pageNumberField = Go("Field", Go("FieldHolder")).AddComponent<InputField>();
         rv.content = Go("Content", null, false);
@@ -111,7 +113,8 @@ public class Issue6Tests
         book.gameButtons = new[] { Box("Game0", -6, 4), Box("Game1", -4, 4) };
         book.workSheetsButtons = new[] { Box("Fise0", -2, 4), Box("Fise1", 0, 4) };
         book.documentaryButton = Box("Doc", 2, 4);
-        book.specialCaseDocumentaryButtons = new GameObject[0];
+        book.bookIndex = bookIndex;
+        book.specialCaseDocumentaryButtons = new[] { Box("cap58doc1", 4, 4), Box("cap58doc2", 6, 4) };
         book.leftArrow = Go("LeftArrow");
         book._backDarkBg = Go("DarkBg");
 
@@ -197,6 +200,41 @@ public class Issue6Tests
         Host.Click(Find("Game1"));
         Host.Step(3);
         Assert.Equal(("Intro", "caiet1pag19", 18, "Caiet1"), (Scene(), Clasa3_DataHolder.gameName, Clasa3_DataHolder.lastSavedPage, Clasa3_DataHolder.lastSceneName));
+    }
+
+    [Fact]
+    public void PageWithoutAreas_KeepsNoneOfThePreviousPage()
+    {
+        Open();
+        Vector3 a2 = Camera.main.WorldToScreenPoint(Find("a2").transform.position);
+        Type("12");
+        Host.MousePosition = a2;
+        Host.Step();
+        Assert.False(rv.previewFrame.activeSelf);
+    }
+
+    [Fact]
+    public void DemoPrompt_LocksTheAreasOfThePageItOpensOn()
+    {
+        demoLimit = 20;
+        Clasa3_DataHolder.lastSavedPage = 18;
+        Open();
+        Host.MouseOver(Find("b1"));
+        Host.Step();
+        Assert.True(buy.gameObject.activeSelf);
+        Assert.False(rv.previewFrame.activeSelf);
+    }
+
+    [Fact]
+    public void Book2SpecialPage_EachButtonOpensItsDocumentary()
+    {
+        (bookIndex, demoLimit, pageStarts) = (2, 80, new[] { 56, 58 });
+        Open();
+        Type("58");
+        Assert.Equal((true, false), (Find("cap58doc1") != null, Find("Doc") != null));
+        Host.Click(Find("cap58doc2"));
+        Host.Step(3);
+        Assert.Equal(("VideoPlayer", "cap58doc2.mp4"), (Scene(), MovieConfig.current.movieName));
     }
 
     [Fact]

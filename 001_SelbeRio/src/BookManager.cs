@@ -291,6 +291,9 @@ public class BookManager : MonoBehaviour
 
     private void PageChanged(int definitionNumber)
     {
+        // The page's areas are loaded first, so that the demo prompt below locks them.
+        LoadPageAreas();
+
         // The prompt appears two pages before the demo limit, e.g. limit 20 gives page 18 and
         // later; page areas stay locked until the box closes.
         if (!MainInterface.ownsGame && revista.CurrentPageNumber >= (revista.maxPageToDisplayInDemo - 2))
@@ -324,9 +327,10 @@ public class BookManager : MonoBehaviour
             workSheetsButtons[i].SetActive(hasFise);
         }
 
-        if (bookIndex == 1)
+        // Book 2 shows the special documentary buttons on pages 58 and 72, as book 1 does on page 12.
+        if (bookIndex == 1 || revista.CurrentPageNumber == 58 || revista.CurrentPageNumber == 72)
         {
-            if (revista.CurrentPageNumber == specialCasePageIndex)
+            if (bookIndex != 1 || revista.CurrentPageNumber == specialCasePageIndex)
             {
                 // Activăm toate butoanele documentar pentru pagina 12
                 foreach (GameObject specialButton in specialCaseDocumentaryButtons)
@@ -369,9 +373,6 @@ public class BookManager : MonoBehaviour
                 specialButton.SetActive(false);
             }
         }
-
-        // Încărcăm și configurăm zonele de pagină după ce butoanele au fost actualizate
-        LoadPageAreas();
     }
 
     private void BuyBoxClosed(InterfaceCanvasElement arg0)
@@ -387,7 +388,7 @@ public class BookManager : MonoBehaviour
     void LoadPageAreas()
     {
         _pageNumberField.SetActive(true);
-        // Pages without metadata keep the previous pageAreas array.
+        // Pages without metadata keep the previous pageAreas array, whose areas the manager has removed.
         VirtualRevistAreas pageAreasData = _defaultAreaManager.LoadPageMetadata(revista.CurrentPageNumber);
 
         if (pageAreasData != null)

@@ -20,13 +20,14 @@ namespace SelbeRio.Interface.VirtualRevista.Areas
         private ClickablePageArea[] pageAreas = new ClickablePageArea[0];
 
         /// <summary>
-        /// Null for a page without an areas file.
+        /// Null for a page without an areas file; the previous page's areas are removed then.
         /// </summary>
         public VirtualRevistAreas LoadPageMetadata(int page)
         {
             TextAsset file = Resources.Load<TextAsset>(areasFolder + "/" + page);
             if (file == null)
             {
+                CreatePageAreas(new VirtualRevistAreas());
                 return null;
             }
             VirtualRevistAreas data = new VirtualRevistAreas();
