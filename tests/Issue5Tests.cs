@@ -93,7 +93,7 @@ public class Issue5Tests
         Assert.Equal("Intro", SceneManager.GetActiveScene().name);
         Assert.Equal("c2i2", CapitolInterface_Data.imageName);
         Assert.Equal("cap2game2", CapitolInterface_Data.fullName);
-        Assert.Equal(4, ActionList.currentChapter.currentIndex);
+        Assert.Equal(5, ActionList.currentChapter.currentIndex);
 
         Load("Interface_Capitol");
         Host.Click(screen.backButton);
@@ -102,15 +102,27 @@ public class Issue5Tests
     }
 
     [Theory]
-    [InlineData(1, true, "cap2game1")]  // a non-visual action is skipped to the next visual one
-    [InlineData(3, true, "cap2game2")]  // ... also when that one is the last
-    [InlineData(5, false, "cap2game2")] // past the chapter's end, the last processed action
+    [InlineData(2, true, "cap2game1")]  // a non-visual action is skipped to the next visual one
+    [InlineData(4, true, "cap2game2")]  // ... also when that one is the last
+    [InlineData(0, false, "cap2doc1")]  // no action yet: the first lesson
     public void ChapterScreen_IndicatorFollowsCurrentAction(int index, bool skip, string expected)
     {
         skipNoneVisual = skip;
         ActionList.currentChapter.currentIndex = index;
         Load("Interface_Capitol");
         Assert.Equal(Find(expected).transform.position, screen.indicator.transform.position);
+    }
+
+    [Fact]
+    public void ChapterScreen_KeepsTheMarkOnEveryVisit()
+    {
+        skipNoneVisual = true;
+        ActionList.currentChapter.NextAction(); // cap2doc1, the first action, is current
+        for (int visit = 0; visit < 3; visit++)
+        {
+            Load("Interface_Capitol");
+            Assert.Equal(Find("cap2doc1").transform.position, screen.indicator.transform.position);
+        }
     }
 
     [Fact]

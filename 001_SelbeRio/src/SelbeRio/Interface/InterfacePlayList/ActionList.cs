@@ -42,6 +42,9 @@ namespace SelbeRio.Interface.InterfacePlayList
             }
         }
 
+        /// <summary>
+        /// One past the current action: 0 before any, so the current action sits at currentIndex - 1.
+        /// </summary>
         public int currentIndex;
         private readonly List<PlayListAction> actions = new List<PlayListAction>();
 
@@ -64,7 +67,7 @@ namespace SelbeRio.Interface.InterfacePlayList
 
         public PlayListAction CurrentAction
         {
-            get { return getActionAt(currentIndex); }
+            get { return getActionAt(currentIndex - 1); }
         }
 
         /// <summary>
@@ -76,7 +79,7 @@ namespace SelbeRio.Interface.InterfacePlayList
         }
 
         /// <summary>
-        /// Moves past the current action; false when there is none.
+        /// Moves on to the next action, which becomes CurrentAction; false past the last one.
         /// </summary>
         public bool NextAction()
         {
@@ -93,7 +96,7 @@ namespace SelbeRio.Interface.InterfacePlayList
             int index = actions.FindIndex(action => element.isSameElementMetadata(action.parseName()));
             if (index >= 0)
             {
-                currentIndex = index;
+                currentIndex = index + 1;
             }
         }
 
