@@ -90,7 +90,8 @@ namespace UnityEngine
         {
             if (!control.isActiveAndEnabled || !control.IsInteractable()) return false;
             if (EventSystems.EventSystem.current) EventSystems.EventSystem.current.SetSelectedGameObject(control.gameObject);
-            control.Press();
+            try { control.Press(); }
+            catch (Exception e) { Debug.LogException(e); }
             return true;
         }
 
@@ -98,8 +99,10 @@ namespace UnityEngine
         public static bool Type(UI.InputField field, string text)
         {
             if (!field.isActiveAndEnabled || !field.IsInteractable()) return false;
-            field.text = text;
-            field.onEndEdit.Invoke(text);
+            try { field.text = text; }
+            catch (Exception e) { Debug.LogException(e); }
+            try { field.onEndEdit.Invoke(text); }
+            catch (Exception e) { Debug.LogException(e); }
             return true;
         }
 
