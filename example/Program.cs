@@ -25,7 +25,8 @@ static class Program
         Host.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "SelbeRio-PlayerPrefs.json");
         ShowStore();
         Host.RegisterScene("Interface", BuildInterface);
-        Host.RegisterScene("Caiet1", BuildCaiet);
+        Host.RegisterScene("Caiet1", () => BuildCaiet(1));
+        Host.RegisterScene("Caiet2", () => BuildCaiet(2));
         Host.RegisterScene("Intro", BuildIntro);
         Host.RegisterScene("caiet1pag4", BuildGame);
         Host.RegisterScene("Outro", BuildOutro);
@@ -138,7 +139,7 @@ static class Program
         Host.RegisterPrefab("LoadingScreen", loading);
     }
 
-    static void BuildCaiet()
+    static void BuildCaiet(int bookIndex)
     {
         BasicScene();
         var revista = new GameObject("Revista").AddComponent<VirtualRevista>();
@@ -172,6 +173,7 @@ static class Program
         box.gameObject.SetActive(false);
 
         var book = new GameObject("BookManager").AddComponent<BookManager>();
+        book.bookIndex = bookIndex;
         book.revista = revista;
         book.buyBox = book.mapBuyBox = box;
         Serialize(book, "gameScenesList", new List<string> { "caiet1pag4" });
