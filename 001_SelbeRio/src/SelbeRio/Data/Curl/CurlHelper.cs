@@ -11,7 +11,7 @@ namespace SelbeRio.Data.Curl
 {
     /// <summary>
     /// Downloads a URL to a file on a worker task; Progress, ETAChanged and StateChanged are raised
-    /// on the main thread.
+    /// on the main thread, from the frame after Download on.
     /// </summary>
     public class CurlHelper
     {
@@ -117,6 +117,7 @@ namespace SelbeRio.Data.Curl
         {
             int percent = -1;
             string eta = "";
+            yield return null;
             while (true)
             {
                 bool done = task.IsCompleted;
