@@ -171,6 +171,7 @@ public class Issue3Tests
     [InlineData("1+2-3=0", PR.TO_MANY_OPERATIONS)]
     [InlineData("12+5", PR.NO_EQUAL)]
     [InlineData("12+=5", PR.EMPTY_TERM)]
+    [InlineData("5=2+3", PR.EMPTY_TERM)]
     [InlineData("99999999999+1=2", PR.INVALID_TERM)]
     [InlineData("2+2=5", PR.WRONG_RESULT)]
     [InlineData("7:2=3", PR.CALC_CREATE_FAILD)]

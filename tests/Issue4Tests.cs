@@ -94,6 +94,11 @@ public class Issue4Tests
         Assert.Equal((new Vector3(6, 0, 0), 0.5f), (b0.transform.position, b0.transform.localScale.x));
         Assert.All(ctl.booksUnits[1].elements, u => Assert.Equal(3, u.transform.localPosition.y, 3));
         Assert.All(ctl.booksUnits[0].elements, u => Assert.Equal(-5, u.transform.localPosition.y, 3));
+        // The other book opened while the swap still runs (b1 is moving, so not by a mouse click): only its units come up.
+        Host.Click(b0);
+        ctl.OpenBook(b1);
+        Host.Step(50);
+        Assert.All(ctl.booksUnits[0].elements, u => Assert.Equal(-5, u.transform.localPosition.y, 3));
 
         Open("Books", build);
         Assert.Equal(0, ctl.books[0].transform.position.y);

@@ -114,6 +114,17 @@ public class Issue5Tests
     }
 
     [Fact]
+    public void ChapterScreen_PlayWithNoElementMarkedStaysOnTheScreen()
+    {
+        ActionList.currentChapter.currentIndex = 2; // cap2song1, which no element shows
+        Load("Interface_Capitol");
+        Host.Click(screen.playButton);
+        Host.Step(3);
+        Assert.Equal("Interface_Capitol", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void ChapterScreen_KeepsTheMarkOnEveryVisit()
     {
         skipNoneVisual = true;

@@ -268,6 +268,9 @@ public class Issue6Tests
         Assert.False(rv.CurrentPageNumber != 10 || Click(1));
         Type("14");
         Assert.Equal(18, rv.CurrentPageNumber); // between definitions: the next one
+        Type("12");
+        Click(0);
+        Assert.Equal(18, rv.CurrentPageNumber); // inside the first chapter: the second is next
         Click(0);
         Assert.Equal(30, rv.CurrentPageNumber);
 
@@ -280,6 +283,10 @@ public class Issue6Tests
         rv.detailViewHolder.SetActive(false);
         Host.Step(20);
         Assert.Equal(0, nav.navMenuItems[0].anchoredPosition.y, 3);
+        Type("10");
+        Type("31");
+        Click(1);
+        Assert.Equal(30, rv.CurrentPageNumber); // back from past the last chapter start: the last chapter
     }
 
     [Fact]
@@ -304,6 +311,7 @@ public class Issue6Tests
     {
         Open();
         Assert.Equal("10-11", rv.pages[0].ToString());
+        Assert.True(9 < rv.pages[0] && 12 > rv.pages[0]);
         Type("99");
         Assert.Equal(30, rv.CurrentPageNumber); // past the demo limit (40): the last definition
 

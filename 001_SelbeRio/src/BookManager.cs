@@ -304,8 +304,8 @@ public class BookManager : MonoBehaviour
             buyBox.questionPanel.SetActive(true);
             mapBuyBox.personalComputerToggle.gameObject.SetActive(true);
             mapBuyBox.schoolComputerToggle.gameObject.SetActive(true);
-            // A handler is added on every qualifying page change, so repeated changes stack
-            // duplicate BuyBoxClosed calls.
+            // Removed first, so repeated page changes keep one handler.
+            buyBox.ElementClosed -= BuyBoxClosed;
             buyBox.ElementClosed += BuyBoxClosed;
         }
 
@@ -424,7 +424,7 @@ public class BookManager : MonoBehaviour
 
             string dirPath = Path.GetFullPath(index == 0 ? dirPath1 : dirPath2);
             // Opens the folder in Windows Explorer; the path is relative to the working directory.
-            Process.Start("explorer.exe", dirPath);
+            Process.Start("explorer.exe", dirPath)?.Dispose();
         }
     }
     void OpenGame(GameObject target, MouseEventType type)

@@ -15,8 +15,7 @@ public class CapInterfaceElementAnim : InterfaceUnit {
         if (elementTransform == null) {
             elementTransform = this.transform;
         }
-        // The target is read from this transform even when elementTransform points elsewhere.
-        y = this.transform.position.y;
+        y = elementTransform.position.y;
         // From(-9) starts the tween at world y -9; the random 0.1-0.5 s delay staggers elements.
         elementTransform.DOMoveY(y, animDuration).SetEase(animEase).From(-9).SetDelay(UnityEngine.Random.Range(0.1f, 0.5f)).OnComplete(() => {
             this.IsReady = true;

@@ -91,6 +91,8 @@ public class InterfaceBookController : MonoBehaviour {
 
         LastBook = bookIndex;
 
+        // A swap still running for the previous book must not show its units.
+        StopAllCoroutines();
         StartCoroutine(ShowBookUnits(bookIndex));
 
     }

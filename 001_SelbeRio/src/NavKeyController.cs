@@ -91,15 +91,14 @@ public class NavKeyController : MonoBehaviour
             {
                 currentChapterIndex = 0;
             }
-            nextChapterIndex = currentChapterIndex + 1;
+            // Next is the first chapter starting after the page.
+            nextChapterIndex = chapterPages[currentChapterIndex] > currentPageIndex ? currentChapterIndex : currentChapterIndex + 1;
 
 
-            // After the last chapter start, back moves one chapter further each time, capped at
-            // the last index.
+            // After the last chapter start, back goes to the last chapter.
             if (currentPageIndex > chapterPages[chapterPages.Length - 1])
             {
-                if (prevChapterIndex < chapterPages.Length - 1)
-                    prevChapterIndex++;
+                prevChapterIndex = chapterPages.Length - 1;
             }
             else
                 prevChapterIndex = (currentChapterIndex == 0) ? currentChapterIndex : currentChapterIndex - 1;

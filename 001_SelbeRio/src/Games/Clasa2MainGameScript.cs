@@ -40,9 +40,8 @@ namespace Games
                 return;
             }
 
-            // With no questions registered this divides by zero and percent becomes NaN, which
-            // fails every band and keeps score 100.
-            float percent = (goodAnswerCount * 100) / (float)totalAskedQuestions;
+            // With no questions registered the percent is 0.
+            float percent = totalAskedQuestions == 0 ? 0 : (goodAnswerCount * 100) / (float)totalAskedQuestions;
 
             Clasa2ScoreHolder.LastScore = 100;
             // Bands: up to 16% gives 0, below 50% gives 50, below 83% gives 75, else 100; e.g. 5

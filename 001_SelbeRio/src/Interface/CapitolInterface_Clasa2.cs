@@ -154,7 +154,8 @@ namespace Interface
         /// <param name="type"></param>
         protected virtual void handlePlay(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.CLICK)
+            // Nothing is marked when the non-visual skip ended the chapter or no element matched.
+            if (type == MouseEventType.CLICK && ActiveELement != null)
             {
                 // Documentary play, go fullscreen.
                 if (ActiveELement.name.Contains("doc"))

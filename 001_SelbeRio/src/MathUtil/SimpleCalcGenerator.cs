@@ -464,8 +464,8 @@ namespace MathUtil
             // Split right and left terms
             string[] terms = calc.Split(validOperations[operationIndex]);
 
-            // Cant have empty terms, ('5+' is invalid).
-            if (terms[0].Trim() == "" || terms[1].Trim() == "" || result.Trim() == "")
+            // Cant have empty terms, ('5+' is invalid, as is '5=2+3', whose left part has no operation).
+            if (terms.Length < 2 || terms[0].Trim() == "" || terms[1].Trim() == "" || result.Trim() == "")
                 return ParseResult.EMPTY_TERM;
 
             // For now this should be handled by invalid cahr exception.
@@ -539,6 +539,7 @@ namespace MathUtil
         /// </summary>
         public void Configure()
         {
+            configured = false;
             // Get operations to use.
             operations = new List<MathOperation>();
             // Flag order must match MathOperation order because the index is cast to the enum.

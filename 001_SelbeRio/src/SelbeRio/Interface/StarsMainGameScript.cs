@@ -96,7 +96,7 @@ namespace SelbeRio.Interface
             }
 
             //get the percentage of good answers
-            StarsScoreHelper.LastScore = Mathf.RoundToInt(goodAnswerCount * 100f / this.totalAskedQuestions);
+            StarsScoreHelper.LastScore = this.totalAskedQuestions == 0 ? 0 : Mathf.RoundToInt(goodAnswerCount * 100f / this.totalAskedQuestions);
 
             Debug.Log("GAME DONE WITH SCORE: " + StarsScoreHelper.GetScore() + " out of 100, should load outro screen");
 

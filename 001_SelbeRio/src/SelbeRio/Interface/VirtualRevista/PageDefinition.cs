@@ -23,7 +23,7 @@ namespace SelbeRio.Interface.VirtualRevista
 		{
 			foreach (var pNr in def.pageNumbers)
 			{
-				if (pageNr > pNr)
+				if (pageNr < pNr)
 					return true;
 			}
 
@@ -34,7 +34,7 @@ namespace SelbeRio.Interface.VirtualRevista
 		{
 			foreach (var pNr in def.pageNumbers)
 			{
-				if (pageNr < pNr)
+				if (pageNr > pNr)
 					return true;
 			}
 
