@@ -10,14 +10,14 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Chapter screens: the chapter chosen in the menu drives CapitolInterface_Clasa2, IntroRomana and the Mapa screen.</summary>
-public class Issue5Tests
+public class ChapterScreenTests
 {
-    readonly string res = Directory.CreateTempSubdirectory("issue5").FullName;
+    readonly string res = Directory.CreateTempSubdirectory("chapters").FullName;
     Clasa2CapitolInterface screen;
     GameObject[] chapters;
     bool skipNoneVisual;
 
-    public Issue5Tests()
+    public ChapterScreenTests()
     {
         Host.Reset();
         Host.ResourceFolders.Add(res);

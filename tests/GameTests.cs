@@ -14,9 +14,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 using PR = MathUtil.SimpleCalc.ParseResult;
 
-public class Issue3Tests
+public class GameTests
 {
-    public Issue3Tests() { Host.Reset(); }
+    public GameTests() { Host.Reset(); }
 
     static string Scene => SceneManager.GetActiveScene().name;
 

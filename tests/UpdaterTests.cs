@@ -12,14 +12,14 @@ using SelbeRio.Visual.Native;
 using UnityEngine;
 using Xunit;
 
-public class Issue8Tests : IDisposable
+public class UpdaterTests : IDisposable
 {
     readonly string www = Directory.CreateTempSubdirectory().FullName;
     readonly string home = Directory.CreateTempSubdirectory().FullName;
     readonly string oldHome = Environment.GetEnvironmentVariable("HOME"), oldCwd = Environment.CurrentDirectory;
     readonly LocalServer server;
 
-    public Issue8Tests()
+    public UpdaterTests()
     {
         Host.Reset();
         ForgetVersionCheck();

@@ -13,9 +13,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class Issue6Tests
+public class WorkbookTests
 {
-    readonly string res = Directory.CreateTempSubdirectory("issue6").FullName;
+    readonly string res = Directory.CreateTempSubdirectory("workbook").FullName;
     VirtualRevista rv;
     NavKeyController nav;
     MapaBuyBox buy;
@@ -24,7 +24,7 @@ public class Issue6Tests
     int[] pageStarts = { 10, 12, 18, 20, 30 };
     bool controllerOnly;
 
-    public Issue6Tests()
+    public WorkbookTests()
     {
         Host.Reset();
         Host.ResourceFolders.Add(res);

@@ -12,9 +12,9 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class Issue4Tests
+public class InterfaceTests
 {
-    public Issue4Tests() { Host.Reset(); }
+    public InterfaceTests() { Host.Reset(); }
 
     static string Scene => SceneManager.GetActiveScene().name;
 

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Issue7Tests : IDisposable
+public class ActivationTests : IDisposable
 {
     readonly LocalServer server = new LocalServer(LocalServer.Stubs() + "/bin/activation_server.py {0}");
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
@@ -18,7 +18,7 @@ public class Issue7Tests : IDisposable
         oldCwd = Environment.CurrentDirectory;
     readonly int mainThread = Environment.CurrentManagedThreadId;
 
-    public Issue7Tests()
+    public ActivationTests()
     {
         Host.Reset();
         IDProviderFactory.OverwrideProvider(null);
