@@ -16,9 +16,7 @@ public class Intro : MonoBehaviour {
     public void Start() {
 
         // The sprite is named after Clasa3_DataHolder.gameName under Resources/Intros.
-        Sprite texure = Resources.Load<Sprite>("Intros/" + Clasa3_DataHolder.gameName);
-
-        image.sprite = texure;
+        image.sprite = Resources.Load<Sprite>("Intros/" + Clasa3_DataHolder.gameName);
 
         nextButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += DoNext;
 

@@ -97,8 +97,7 @@ public class IntroRomana : MonoBehaviour {
         if (introSprites.Length == 0) {
             return;
         }
-        Sprite texure = introSprites[0];
-        introRenderer.sprite = texure;
+        introRenderer.sprite = introSprites[0];
     }
     
 }

@@ -52,8 +52,7 @@ public class LoadingScreenMapaCls3 : MonoBehaviour,ILoadingScreen
         {
             MouseEventProccessor.Instance.captureEvents = false;
         }
-        Color tempColor = Color.white;
-        SetColor(tempColor);
+        SetColor(Color.white);
 
         
     }

@@ -49,7 +49,7 @@ namespace SelbeRio.Visual.Native
         public static void ShowErrorDialog(string message, string title)
         {
             // Flags are OR-ed: 0x0 selects the OK button and 0x10 adds the error icon.
-            MessageBox(FindUnityWindow(), message, title, (int)(0x00000000 | 0x00000010 /*MB_OK | MB_ICONERROR*/));
+            MessageBox(FindUnityWindow(), message, title, 0x00000000 | 0x00000010 /*MB_OK | MB_ICONERROR*/);
         }
 
         /// <summary>

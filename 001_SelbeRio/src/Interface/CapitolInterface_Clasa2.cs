@@ -180,8 +180,7 @@ namespace Interface
         {
             if (type == MouseEventType.CLICK)
             {
-                var el = targetObject.GetComponent<Element>();
-                ActiveELement = el;
+                ActiveELement = targetObject.GetComponent<Element>();
             }
 
             if (type == MouseEventType.DOUBLE_CLICK)

@@ -64,7 +64,7 @@ namespace MathUtil
                     }
                     // The child index is the digit itself, so child n of every sequence must show
                     // digit n.
-                    int digitValue = digits[i].CurrentChildIndex == NoValueIndex ? 0 : (int)digits[i].CurrentChildIndex;
+                    int digitValue = digits[i].CurrentChildIndex == NoValueIndex ? 0 : digits[i].CurrentChildIndex;
 
                     if (placeHolder > 0)
                     {

@@ -664,15 +664,14 @@ namespace MathUtil
             int iter = 0;
 
             // Loop and try to generate calculaition, while not meeting rules.
-            bool constraintsVoilation = false;
+            bool meetsConstraints = false;
 
 
             MathOperation operation = MathOperation.ADDITION;
-            // The flag name is inverted: true means the candidate met all rules and ends the loop.
-            while (!constraintsVoilation)
+            while (!meetsConstraints)
             {
                 // Untill its false.
-                constraintsVoilation = true;
+                meetsConstraints = true;
                 // Try to generate unique valid calculation.
                 int firstTerm = firstTermRange.min == firstTermRange.max ? firstTermRange.min : firstTermRandom.getRandom(false);
                 int secondTerm = secondTermRange.min == secondTermRange.max ? secondTermRange.min : secondTermRandom.getRandom(false);
@@ -685,7 +684,7 @@ namespace MathUtil
                     if (!resultRange.verify(calc.getResult(), NumberRange.ComparisonMethod.EQ))
                     {
                         // If calc result is not in result constraint , it voilates.
-                        constraintsVoilation = false;
+                        meetsConstraints = false;
                     }
                     else
                     {
@@ -698,12 +697,12 @@ namespace MathUtil
                             // set if one of these ran.
                             if (!canHaveTrecere && calc.HasTrecere(out spots))
                             {
-                                constraintsVoilation = false;
+                                meetsConstraints = false;
                             }
 
                             if (mustHaveTrecere && !calc.HasTrecere(out spots))
                             {
-                                constraintsVoilation = false;
+                                meetsConstraints = false;
                             }
 
                             // Check special tercere case
@@ -736,7 +735,7 @@ namespace MathUtil
                                     // Found trecere, but code config dosnt permit such a thing.
                                     if (spots[i] != specialTrecereCheckParams[i])
                                     {
-                                        constraintsVoilation = false;
+                                        meetsConstraints = false;
                                     }
                                 }
                             }
@@ -746,17 +745,17 @@ namespace MathUtil
                 else
                 {
                     // If unable to create, its the same as constraints voilation.
-                    constraintsVoilation = false;
+                    meetsConstraints = false;
                 }
 
                 // generated for this calculator, ignore if generated already.
                 if (calc != null && generated.Contains(calc.ToString()) && remember)
                 {
-                    constraintsVoilation = false;
+                    meetsConstraints = false;
                 }
 
                 // If any constraints where voilated we incremnet the number of itterations. If we reach max, return null.
-                if (!constraintsVoilation)
+                if (!meetsConstraints)
                 {
                     iter++;
                     // After this many rejected candidates the call gives up and returns null, so

@@ -53,9 +53,9 @@ namespace SelbeRio.Interface
                     string acceptOption = LanguageProvider.currentLanguage.getText("UPDATE_QUESTION_DOWNLOAD_NOW");
                     string cancelOption = LanguageProvider.currentLanguage.getText("UPDATE_QUESTION_IGNORE_FOR_7_DAYS");
                     
-                    bool accepted;
+                    bool ignoreChecked;
 
-                    if (NativeTaskDialog.ShowTaskDialog("UPDATE", 604800, title, message, acceptOption, cancelOption, out accepted))
+                    if (NativeTaskDialog.ShowTaskDialog("UPDATE", 604800, title, message, acceptOption, cancelOption, out ignoreChecked))
                     {
                         Debug.Log("[UPDATE]User accepted update");
                         // Check if there is enough disk space for the download;
@@ -148,15 +148,15 @@ namespace SelbeRio.Interface
             {
                 return false;
             }
-            string[] array = new string[]
+            string[] closeNameParts = new string[]
             {
                 "close",
                 "exit"
             };
             
-            foreach (string value in array)
+            foreach (string part in closeNameParts)
             {
-                if (target.gameObject.name.ToLower().Contains(value))
+                if (target.gameObject.name.ToLower().Contains(part))
                 {
                     return true;
                 }
@@ -281,7 +281,7 @@ namespace SelbeRio.Interface
         {
             Debug.Log("[UPDATE]ETA: "+eta);
             string prefix = LanguageProvider.currentLanguage.getText("UPDATE_ETA");
-            eta = eta?.Trim() ?? null;
+            eta = eta?.Trim();
             string final = LanguageProvider.currentLanguage.getText("UPDATE_ETA_CALCULATING");
             if (!string.IsNullOrEmpty(eta))
             {
