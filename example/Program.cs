@@ -87,7 +87,7 @@ static class Program
     }
 
     /// <summary>Sets a private serialized field, as a scene file does.</summary>
-    static void Serialize(object target, string field, object value) =>
+    static void SetSerializedField(object target, string field, object value) =>
         target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 
     static T Ui<T>(string name, Transform parent = null) where T : Component
@@ -176,8 +176,8 @@ static class Program
         book.bookIndex = bookIndex;
         book.revista = revista;
         book.buyBox = book.mapBuyBox = box;
-        Serialize(book, "gameScenesList", new List<string> { "caiet1pag4" });
-        Serialize(book, "_defaultAreaManager", new GameObject("Areas").AddComponent<DefaultAreaManager>());
+        SetSerializedField(book, "gameScenesList", new List<string> { "caiet1pag4" });
+        SetSerializedField(book, "_defaultAreaManager", new GameObject("Areas").AddComponent<DefaultAreaManager>());
         book.gameButtons = new[] { Make("GameLeft", null, -3, -4, true), Make("GameRight", null, 3, -4, true) };
         book.workSheetsButtons = new[] { Make("SheetsLeft", null, -5, -4, true), Make("SheetsRight", null, 5, -4, true) };
         book.specialCaseDocumentaryButtons = new GameObject[0];

@@ -69,10 +69,10 @@ namespace DG.Tweening
 
         public static int Kill(object target)
         {
-            int n = 0;
+            int killed = 0;
             foreach (Tween t in tweens)
-                if (t.active && t.target == target) { t.active = false; n++; }
-            return n;
+                if (t.active && t.target == target) { t.active = false; killed++; }
+            return killed;
         }
 
         internal static void Add(Tween t)

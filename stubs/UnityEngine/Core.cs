@@ -130,9 +130,10 @@ namespace UnityEngine
 
         internal static Sprite FromPng(string file)
         {
-            var b = File.ReadAllBytes(file);
-            int Be(int o) => b.Length < o + 4 ? 1 : (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3];
-            return new Sprite { rect = new Rect(0, 0, Be(16), Be(20)) };
+            var bytes = File.ReadAllBytes(file);
+            int BigEndianInt(int offset) => bytes.Length < offset + 4 ? 1
+                : (bytes[offset] << 24) | (bytes[offset + 1] << 16) | (bytes[offset + 2] << 8) | bytes[offset + 3];
+            return new Sprite { rect = new Rect(0, 0, BigEndianInt(16), BigEndianInt(20)) };
         }
 
         public static Sprite Create(Rect rect) => new Sprite { rect = rect };
@@ -159,13 +160,13 @@ namespace UnityEngine
         /// <summary>Reads the length from the RIFF header: fmt gives channels, rate and bits, data gives the size.</summary>
         internal static AudioClip FromWav(string file)
         {
-            var b = File.ReadAllBytes(file);
+            var bytes = File.ReadAllBytes(file);
             int channels = 1, rate = 44100, bits = 16, size = 0;
-            for (int o = 12; o + 8 <= b.Length; o += 8 + BitConverter.ToInt32(b, o + 4))
+            for (int chunk = 12; chunk + 8 <= bytes.Length; chunk += 8 + BitConverter.ToInt32(bytes, chunk + 4))
             {
-                string id = System.Text.Encoding.ASCII.GetString(b, o, 4);
-                if (id == "fmt ") { channels = BitConverter.ToInt16(b, o + 10); rate = BitConverter.ToInt32(b, o + 12); bits = BitConverter.ToInt16(b, o + 22); }
-                if (id == "data") { size = Math.Min(BitConverter.ToInt32(b, o + 4), b.Length - o - 8); break; }
+                string id = System.Text.Encoding.ASCII.GetString(bytes, chunk, 4);
+                if (id == "fmt ") { channels = BitConverter.ToInt16(bytes, chunk + 10); rate = BitConverter.ToInt32(bytes, chunk + 12); bits = BitConverter.ToInt16(bytes, chunk + 22); }
+                if (id == "data") { size = Math.Min(BitConverter.ToInt32(bytes, chunk + 4), bytes.Length - chunk - 8); break; }
             }
             return new AudioClip { samples = size / Math.Max(1, channels * bits / 8), channels = channels, frequency = rate };
         }

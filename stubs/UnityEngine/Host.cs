@@ -21,14 +21,14 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<(MonoBehaviour, string, float)> invokes = new List<(MonoBehaviour, string, float)>();
+        internal static readonly List<(MonoBehaviour owner, string methodName, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         internal static readonly bool[] mouseWanted = new bool[3], mouseNow = new bool[3], mouseBefore = new bool[3];
         internal static bool cloning;
         static readonly List<Component> pendingAwake = new List<Component>();
-        static readonly List<(Object, float)> destroyQueue = new List<(Object, float)>();
-        internal static readonly List<(string, AsyncOperation)> pendingLoads = new List<(string, AsyncOperation)>();
+        static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
+        internal static readonly List<(string sceneName, AsyncOperation op)> pendingLoads = new List<(string, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int building;
         static bool inFrame;
@@ -120,24 +120,24 @@ namespace UnityEngine
                     if (Call(c, "Start") is IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
                 }
                 foreach (var c in Live().Where(c => c.started)) Call(c, "Update");
-                foreach (var i in invokes.Where(i => i.Item3 <= Time.time + 1e-5f).ToList())
+                foreach (var i in invokes.Where(i => i.time <= Time.time + 1e-5f).ToList())
                 {
                     invokes.Remove(i);
-                    if (i.Item1) Call(i.Item1, i.Item2, true);
+                    if (i.owner) Call(i.owner, i.methodName, true);
                 }
                 RunCoroutines(false);
                 foreach (var c in Live().Where(c => c.started)) Call(c, "LateUpdate");
                 RunCoroutines(true);
                 inFrame = false;
-                foreach (var d in destroyQueue.Where(d => d.Item2 <= Time.time + 1e-5f).ToList())
+                foreach (var d in destroyQueue.Where(d => d.time <= Time.time + 1e-5f).ToList())
                 {
                     destroyQueue.Remove(d);
-                    DestroyNow(d.Item1);
+                    DestroyNow(d.obj);
                 }
-                foreach (var load in pendingLoads.Where(l => l.Item2.allowSceneActivation).ToList())
+                foreach (var load in pendingLoads.Where(l => l.op.allowSceneActivation).ToList())
                 {
                     pendingLoads.Remove(load);
-                    LoadNow(load.Item1, load.Item2);
+                    LoadNow(load.sceneName, load.op);
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace UnityEngine
             if (c.awoken && wasActive && (!(c is Behaviour b) || b.enabled)) Call(c, "OnDisable");
             if (c.awoken) Call(c, "OnDestroy");
             coroutines.Where(r => r.owner == (object)c).ToList().ForEach(r => r.done = true);
-            invokes.RemoveAll(i => i.Item1 == (object)c);
+            invokes.RemoveAll(i => i.owner == (object)c);
             c.destroyed = true;
         }
 
@@ -283,7 +283,7 @@ namespace UnityEngine
             foreach (var comp in source.components)
                 map[comp] = go.AddComponent(comp.GetType());
             foreach (Transform child in source.transform)
-                ((GameObject)CloneTree(child.gameObject, map)).transform.SetParent(go.transform, false);
+                CloneTree(child.gameObject, map).transform.SetParent(go.transform, false);
             return go;
         }
 

@@ -280,9 +280,9 @@ namespace UnityEngine
         public void StopAllCoroutines() => Host.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true);
 
         public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Time.time + time));
-        public void CancelInvoke() => Host.invokes.RemoveAll(i => i.Item1 == (object)this);
-        public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => i.Item1 == (object)this && i.Item2 == methodName);
-        public bool IsInvoking(string methodName) => Host.invokes.Any(i => i.Item1 == (object)this && i.Item2 == methodName);
+        public void CancelInvoke() => Host.invokes.RemoveAll(i => i.owner == (object)this);
+        public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => i.owner == (object)this && i.methodName == methodName);
+        public bool IsInvoking(string methodName) => Host.invokes.Any(i => i.owner == (object)this && i.methodName == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
