@@ -289,7 +289,7 @@ public class BookManager : MonoBehaviour
         }
     }
 
-    private void PageChanged(int definitionNumber)
+    private void PageChanged(int pageNumber)
     {
         // The page's areas are loaded first, so that the demo prompt below locks them.
         LoadPageAreas();
@@ -375,7 +375,7 @@ public class BookManager : MonoBehaviour
         }
     }
 
-    private void BuyBoxClosed(InterfaceCanvasElement arg0)
+    private void BuyBoxClosed(InterfaceCanvasElement closedElement)
     {
         _detailedHolder.SetActive(false);
         SetEventsUnlocked(true);
@@ -448,7 +448,6 @@ public class BookManager : MonoBehaviour
 
     void SaveBookData(GameObject target, string game)
     {
-        int index = System.Array.IndexOf(gameButtons, target);
         Clasa3_DataHolder.lastBookIndex = bookIndex;
         Clasa3_DataHolder.lastSavedPage = revista.CurrentPageNumber;
         Clasa3_DataHolder.gameName = game;

@@ -126,9 +126,9 @@ public class NavKeyController : MonoBehaviour
     {
         if (!canNavigate) return;
 
-        bool canGoNext = System.Array.IndexOf(chapterKeyButtons, ch_button) == 0;
+        bool isNextButton = System.Array.IndexOf(chapterKeyButtons, ch_button) == 0;
 
-        if (canGoNext)
+        if (isNextButton)
         {
             if (!MainInterface.ownsGame)
             {
@@ -159,8 +159,8 @@ public class NavKeyController : MonoBehaviour
             nextChapterIndex = chapterPages.Length - 1;
         }
 
-        v_Revista.LoadPage(chapterPages[canGoNext ? nextChapterIndex : prevChapterIndex]);
-        v_Revista.pageNumberField.text = chapterPages[canGoNext ? nextChapterIndex : prevChapterIndex].ToString();
+        v_Revista.LoadPage(chapterPages[isNextButton ? nextChapterIndex : prevChapterIndex]);
+        v_Revista.pageNumberField.text = chapterPages[isNextButton ? nextChapterIndex : prevChapterIndex].ToString();
     }
 
     private void Update()

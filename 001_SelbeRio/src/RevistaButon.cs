@@ -35,10 +35,9 @@ public class RevistaButon : MonoBehaviour
         // The flag is static, so each button starting in a newly loaded scene re-enables clicking
         // for all of them.
         canClick = true;
-        SpriteRenderer sprite;
         // Mouse events are wired only when a SpriteRenderer is present; without one this button
         // never reacts to clicks or hover.
-        if(TryGetComponent<SpriteRenderer>(out sprite))
+        if(TryGetComponent<SpriteRenderer>(out _))
         {
             mouseEventSystem = gameObject.GetOrAddComponent<MouseEventSystem>();
             MouseEventProccessor.Instance.captureMouseMouveEvents = true;

@@ -90,8 +90,8 @@ public class TextContentBuilder : MonoBehaviour
                     right = parts[parts.Length - 1];
                     // Finds the number's last occurrence, which is the trailing token; the text
                     // before it, minus trailing dots and blanks, is the title.
-                    int lastSpaceIdx = line.LastIndexOf(right, System.StringComparison.Ordinal);
-                    left = lastSpaceIdx >= 0 ? line.Substring(0, lastSpaceIdx).TrimEnd('.', ' ', '\t') : line;
+                    int numberIdx = line.LastIndexOf(right, System.StringComparison.Ordinal);
+                    left = numberIdx >= 0 ? line.Substring(0, numberIdx).TrimEnd('.', ' ', '\t') : line;
                 }
                 else
                 {
@@ -104,8 +104,7 @@ public class TextContentBuilder : MonoBehaviour
             Canvas.ForceUpdateCanvases();
 
             // 4) Construiește linia
-            string assembled = BuildLeaderLine(txt, left, right, rightPadding);
-            txt.text = assembled;
+            txt.text = BuildLeaderLine(txt, left, right, rightPadding);
 
             // opțional: păstrează indexul capitolului în buton
             if (int.TryParse(right, out int chapterPage))
