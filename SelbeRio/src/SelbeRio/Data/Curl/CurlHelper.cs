@@ -36,8 +36,7 @@ namespace SelbeRio.Data.Curl
         {
             this.url = url;
             this.file = file;
-            Uri uri;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+            if (!Uri.TryCreate(url, UriKind.Absolute, out _))
             {
                 state = CurlState.NETWORK_ERROR;
             }

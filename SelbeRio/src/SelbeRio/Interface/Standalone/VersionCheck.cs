@@ -21,8 +21,7 @@ namespace SelbeRio.Interface.Standalone
 
             public bool IsValid()
             {
-                Uri uri;
-                return Uri.TryCreate(URL, UriKind.Absolute, out uri) && Size > 0;
+                return Uri.TryCreate(URL, UriKind.Absolute, out _) && Size > 0;
             }
         }
 
